@@ -1,0 +1,13 @@
+namespace Setup.Bootstrapper
+{
+    /// <summary>
+    /// This enum represent the codes for errors which the installer can return.
+    /// </summary>
+    public enum Error
+    {
+        // 
+        // Summary:
+        //     The action was canceled by the user.
+        UserCancelled = 1223
+    }
+}
