@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using QuabevanPlusBA;
+using static Setup.Bootstrapper.QuabevanPlusBA;
 
 namespace Setup.Bootstrapper
 {

@@ -4,8 +4,8 @@ using System.Windows.Navigation;
 using System.Diagnostics;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.Windows.Controls.Primitives;
-using QuabevanPlusBA;
-using Model;
+using static Setup.Bootstrapper.QuabevanPlusBA;
+using static Setup.Bootstrapper.Model;
 
 
 
@@ -175,9 +175,9 @@ namespace Setup.Bootstrapper
             // The selection is compared by the enum member's name, so renaming
             // LibraryTypes.LibDefault or changing the strings that LibraryType receives stops the
             // fields from locking.
-            Boolean isDefault = MainViewModel.LibraryType == LibraryTypes.LibDefault.ToString();
-            MainViewModel.IsEnabledText_LibraryDirectory = !isDefault;
-            MainViewModel.IsEnabledBtn_DirLibraryChange = !isDefault;
+            Boolean isDefault = QuabevanPlusBA.MainViewModel.LibraryType == LibraryTypes.LibDefault.ToString();
+            QuabevanPlusBA.MainViewModel.IsEnabledText_LibraryDirectory = !isDefault;
+            QuabevanPlusBA.MainViewModel.IsEnabledBtn_DirLibraryChange = !isDefault;
             // Leaving the default only re-enables the folder fields. The path already shown stays
             // as it is until the user changes it.
             if (isDefault)
@@ -185,8 +185,8 @@ namespace Setup.Bootstrapper
                 // The copy on the next line reads QuabevanPlusBA.Model.LibraryDirectory, so it has
                 // to come after the reset. Otherwise the bound field would show whatever that
                 // value held before.
-                MainViewModel.SetLibraryPathToDefault();
-                MainViewModel.LibraryDirectory = QuabevanPlusBA.Model.LibraryDirectory;
+                QuabevanPlusBA.MainViewModel.SetLibraryPathToDefault();
+                QuabevanPlusBA.MainViewModel.LibraryDirectory = QuabevanPlusBA.Model.LibraryDirectory;
             }
         }
     }

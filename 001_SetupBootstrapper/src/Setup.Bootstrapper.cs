@@ -593,7 +593,7 @@ namespace Setup.Bootstrapper {
         /// twice without a PlanBegin in between.
         /// </summary>
         private void PlanPackageComplete(object sender, PlanPackageCompleteEventArgs e) {
-            if (RequestState.None != e.Execute) {
+            if (ActionState.None != e.Execute) {
                 lock (this) {
                     this.executingPackageOrderIndex.Add(e.PackageId, this.executingPackageOrderIndex.Count);
                 }

@@ -5,7 +5,7 @@ namespace Setup.Bootstrapper
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Interop;
-    using QuabevanPlusBA;
+    using static QuabevanPlusBA;
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -32,7 +32,7 @@ namespace Setup.Bootstrapper
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
-            MainViewModel.ExitCommand.Execute(null);
+            QuabevanPlusBA.MainViewModel.ExitCommand.Execute(null);
             e.Cancel = true;
             base.OnClosing(e);
         }

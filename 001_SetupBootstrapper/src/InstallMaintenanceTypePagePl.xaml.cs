@@ -1,0 +1,87 @@
+using System;
+using System.Windows.Controls;
+using System.Diagnostics;
+using System.Windows.Navigation;
+
+namespace Setup.Bootstrapper
+{
+    public partial class InstallMaintenanceTypePagePl : UserControl, ISwitchable
+    {
+        public InstallMaintenanceTypePagePl()
+        {
+            InitializeComponent();
+        }
+
+        #region Unpublic region
+        #endregion
+
+        #region Public region
+
+        #region Public properties
+        public ChangeLangArea ControlChangeLangArea
+        { 
+            get { return ChangeLangArea; } 
+        }
+
+        public NavigateArea ControlNavigateArea
+        {
+            get { return NavigateArea; }
+        }
+
+        #endregion
+        #region Public methods
+
+        /// <summary>
+        /// The state argument is not read; the page only restores the UI language chosen earlier.
+        /// </summary>
+        public void UtilizeState(Object state)
+        {
+            #region Init by language
+
+            ChangeLangArea.ParentPageWiew = this;
+
+            Switcher.SelectByTag(ChangeLangArea.cbLanguage, Switcher.UserUiLanguage); 
+
+            #endregion
+        }
+
+        #endregion
+
+        #endregion
+
+        #region Change Language
+
+        public void ChangeLanguage(string strLanguage)
+        {
+            #region Change language of control
+
+            #endregion        
+        }
+        #endregion
+
+        private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            // A failure to open the link is swallowed, and Handled then stays false.
+            try
+            {
+                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+                e.Handled = true;
+            }
+            catch
+            {
+            }
+        }
+
+        private void HyperlinkLocalPath_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo(e.Uri.LocalPath));
+                e.Handled = true;
+            }
+            catch
+            {
+            }
+        }
+    }
+}
