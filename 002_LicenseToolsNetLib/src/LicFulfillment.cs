@@ -252,5 +252,10 @@ namespace LicenseToolsNetLib
             // Nothing is left to finalize once the native memory is released.
             GC.SuppressFinalize(this);
         }
+
+        ~LicFulfillment()
+        {
+            this.Dispose(false);
+        }
     }
 }

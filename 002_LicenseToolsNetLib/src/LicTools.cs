@@ -488,5 +488,10 @@ namespace LicenseToolsNetLib
             // The native memory is already released, so no finalization work remains.
             GC.SuppressFinalize(this);
         }
+
+        ~LicTools()
+        {
+            this.Dispose(false);
+        }
     }
 }
