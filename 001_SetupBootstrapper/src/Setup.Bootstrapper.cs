@@ -1,3 +1,4 @@
+[assembly: Microsoft.Tools.WindowsInstallerXml.Bootstrapper.BootstrapperApplication(typeof(Setup.Bootstrapper.QuabevanPlusBA))]
 namespace Setup.Bootstrapper {
     using System;
     using System.Collections.Generic;
