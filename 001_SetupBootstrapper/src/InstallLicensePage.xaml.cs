@@ -40,6 +40,8 @@ namespace Setup.Bootstrapper
 
             Switcher.SelectByTag(ChangeLangArea.cbLanguage, Switcher.UserUiLanguage); 
 
+            wbLicence.Navigate(new Uri(Switcher.GetLicenceFile(Switcher.UserUiLanguage)));
+
             #endregion
         }
 
@@ -53,6 +55,7 @@ namespace Setup.Bootstrapper
         {
             #region Change language of control
 
+            wbLicence.Navigate(new Uri(Switcher.GetLicenceFile(strLanguage)));
             #endregion        
         }
         #endregion

@@ -1,5 +1,7 @@
 using System;
 using System.Windows.Controls;
+using System.Diagnostics;
+using System.Windows.Navigation;
 
 namespace Setup.Bootstrapper
 {
@@ -56,5 +58,18 @@ namespace Setup.Bootstrapper
             #endregion        
         }
         #endregion
+
+        private void HyperlinkLocalPath_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            // A failure to open the document is swallowed, and Handled then stays false.
+            try
+            {
+                Process.Start(new ProcessStartInfo(e.Uri.LocalPath));
+                e.Handled = true;
+            }
+            catch
+            {
+            }
+        }
     }
 }

@@ -24,6 +24,7 @@ namespace Setup.Bootstrapper
             viewModel.ViewWindowHandle = new WindowInteropHelper(this).EnsureHandle();
 
             Switcher.pageSwitcher = this;
+            this.ProductTitleBar.StartTimeChangeTitleBar();
         }
 
         /// <summary>
