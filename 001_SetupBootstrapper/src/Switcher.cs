@@ -350,7 +350,6 @@ namespace Setup.Bootstrapper
                 result = "cs-CZ";
             if (string.IsNullOrEmpty(result))
                 result = "en-US";
-            result = "cs-CZ";
             return result;
         }
         
