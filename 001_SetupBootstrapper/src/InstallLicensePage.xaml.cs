@@ -38,9 +38,9 @@ namespace Setup.Bootstrapper
 
             ChangeLangArea.ParentPageWiew = this;
 
+            // Selecting the language on this new page calls ChangeLanguage, which shows the
+            // licence.
             Switcher.SelectByTag(ChangeLangArea.cbLanguage, Switcher.UserUiLanguage); 
-
-            wbLicence.Navigate(new Uri(Switcher.GetLicenceFile(Switcher.UserUiLanguage)));
 
             #endregion
         }
