@@ -272,6 +272,7 @@ namespace Setup.Bootstrapper
             else
             {
                 this.InstallState = InstallationState.Failed;
+                if (QuabevanPlusBA.Model.Command.Display == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full) ShowDelayedMainView();
             }
         }
         #endregion
@@ -1058,9 +1059,9 @@ namespace Setup.Bootstrapper
         {
             string modules = "";
 
-            // The module string read here is that of MainViewModel, not this view model. It holds
-            // "R" when RC is checked and is empty otherwise.
-            if (QuabevanPlusBA.MainViewModel.IsCheckedState_CkRc) modules += "R";
+            // The module string holds "R" when RC is checked and is empty otherwise. Full UI copies
+            // its choice into this view model before every plan.
+            if (IsCheckedState_CkRc) modules += "R";
 
             QuabevanPlusBA.Model.CkSoftlockModules = modules;
         }

@@ -416,8 +416,8 @@ namespace Setup.Bootstrapper
         }
 
         /// <summary>
-        /// Changing the feature also re-evaluates IsValidCheckedFeature and disables the library
-        /// button.
+        /// Changing the feature also re-evaluates IsValidCheckedFeature and enables the library
+        /// button while the feature is checked.
         /// </summary>
         private bool isCheckedState_CkRc = false;
         public bool IsCheckedState_CkRc
@@ -1496,7 +1496,7 @@ namespace Setup.Bootstrapper
         }
         public void OnFeatureCheckedState()
         {
-            IsEnabled_BtnLibrary = false;
+            IsEnabled_BtnLibrary = IsCheckedState_CkRc;
         }
         /// <summary>
         /// Derives the default library folder from the checked language. Only one flag can be true,

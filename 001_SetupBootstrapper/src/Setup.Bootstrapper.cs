@@ -45,8 +45,8 @@ namespace Setup.Bootstrapper {
                     //UI QuabevanPlusBA layout: Layout change destination directory.
                     //- Call Plan only with a valid destination path
                     Model.LayoutDirectory = Directory.GetCurrentDirectory(); // Silent QuabevanPlusBA 
-                    // In passive or silent mode with no folder on the command line, nothing calls
-                    // Plan here, so the layout is not planned by this method.
+                    // In passive or silent mode with no folder on the command line, the layout is
+                    // planned into the current directory.
                     if (Display.Full == Model.Command.Display) {
                         // The folder dialog must run on the UI dispatcher thread. PlanLayout may
                         // be called from an engine callback thread.
@@ -66,6 +66,8 @@ namespace Setup.Bootstrapper {
                                 View.Close(); // Close QuabevanPlusBA
                             }
                         }));
+                    } else {
+                        Plan(Model.Command.Action);
                     }
                 } else {
                     // Plan with command-line destination
