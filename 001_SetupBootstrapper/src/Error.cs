@@ -8,6 +8,10 @@ namespace Setup.Bootstrapper
         // 
         // Summary:
         //     The action was canceled by the user.
-        UserCancelled = 1223
+        UserCancelled = 1223,
+        // 
+        // Summary:
+        //     The setup could not go on, such as in a state that it can't plan.
+        InstallFailure = 1603
     }
 }

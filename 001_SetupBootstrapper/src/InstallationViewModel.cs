@@ -268,11 +268,24 @@ namespace Setup.Bootstrapper
                     SaveCheckFeaturesToRequestState();
                     QuabevanPlusBA.Plan(QuabevanPlusBA.Model.Command.Action);
                 }
+                else if (QuabevanPlusBA.Model.PlannedAction == LaunchAction.Unknown)
+                {
+                    // Nothing is planned in this state (a layout has planned already), so an
+                    // unattended run quits with a failure code instead of waiting for a plan.
+                    QuabevanPlusBA.Model.Result = (int)Error.InstallFailure;
+                    QuabevanPlusBA.BootstrapperDispatcher.InvokeShutdown();
+                }
             }
             else
             {
                 this.InstallState = InstallationState.Failed;
                 if (QuabevanPlusBA.Model.Command.Display == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full) ShowDelayedMainView();
+                else
+                {
+                    // An unattended run has nothing to show, so it quits with the detect status.
+                    QuabevanPlusBA.Model.Result = e.Status;
+                    QuabevanPlusBA.BootstrapperDispatcher.InvokeShutdown();
+                }
             }
         }
         #endregion

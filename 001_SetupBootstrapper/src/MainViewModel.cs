@@ -1385,7 +1385,7 @@ namespace Setup.Bootstrapper
                             TextTitle_InstallVerifyReadyPage = GetTextFromRes("StrTitleUninstallVerifyReadyPage");
                             TextMessage_InstallVerifyReadyPage = GetTextFromRes("StrMessageUninstallVerifyReadyPage");
                             TextTitle_InstallExitPage = GetTextFromRes("StrTitleUninstallExitPage");
-                            TextMessage_InstallExitPage = GetTextFromRes("StrMessageInstallExitPage");
+                            TextMessage_InstallExitPage = GetTextFromRes("StrMessageUninstallExitPage");
                         }
                     }
                     TextTitle_InstallProgressPage = GetTextFromRes("StrTitleUninstallProgressPage");

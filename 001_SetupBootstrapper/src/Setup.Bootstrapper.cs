@@ -179,11 +179,11 @@ namespace Setup.Bootstrapper {
                 this.Engine.Log(LogLevel.Verbose, "Quit custom QuabevanPlusBA");
                 this.Engine.Quit(Model.Result); // Quit QuabevanPlusBA
             } catch (Exception e) {
-                // On an exception the engine is still told to quit, with code 0, so the bundle
-                // process does not hang.
+                // On an exception the engine is still told to quit, with a failure code, so the
+                // bundle process does not hang and its caller sees that the setup failed.
                 this.Engine.Log(LogLevel.Error, "Exception - QuabevanPlusBA.Run >> " + e.Message);
                 MessageBox.Show("QuabevanPlusBA.Run - Exception >> " + e.Message);
-                this.Engine.Quit(0); // Quit QuabevanPlusBA
+                this.Engine.Quit((int)Setup.Bootstrapper.Error.InstallFailure); // Quit QuabevanPlusBA
             }
         }
     }
