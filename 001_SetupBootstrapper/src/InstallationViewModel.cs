@@ -270,7 +270,7 @@ namespace Setup.Bootstrapper
                 }
                 else if (QuabevanPlusBA.Model.PlannedAction == LaunchAction.Unknown)
                 {
-                    // Nothing is planned in this state (a layout has planned already), so an
+                    // This state can't be planned and no layout has planned either, so an
                     // unattended run quits with a failure code instead of waiting for a plan.
                     QuabevanPlusBA.Model.Result = (int)Error.InstallFailure;
                     QuabevanPlusBA.BootstrapperDispatcher.InvokeShutdown();
