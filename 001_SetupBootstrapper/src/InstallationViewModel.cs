@@ -279,7 +279,10 @@ namespace Setup.Bootstrapper
             else
             {
                 this.InstallState = InstallationState.Failed;
-                if (QuabevanPlusBA.Model.Command.Display == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full) ShowDelayedMainView();
+                if (QuabevanPlusBA.Model.Command.Display == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Display.Full)
+                {
+                    ShowDelayedMainView();
+                }
                 else
                 {
                     // An unattended run has nothing to show, so it quits with the detect status.
