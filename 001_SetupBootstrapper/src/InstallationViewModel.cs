@@ -508,10 +508,10 @@ namespace Setup.Bootstrapper
                 {
                     QuabevanPlusBA.Log(LogLevel.Error, "OnError - PackageId=" + e.PackageId + "; ErrorCode=" + e.ErrorCode + "; ErrorMessage=" + e.ErrorMessage);
 
-                    // An error with code 1223 while applying returns the state to the one saved
+                    // A user-cancelled error while applying returns the state to the one saved
                     // before Apply. This lets the later check in OnApplyComplete see InstallState
                     // equal to PreApplyState and skip marking the run Applied or Failed.
-                    if (InstallationState.Applying == this.InstallState && 1223 == e.ErrorCode)
+                    if (InstallationState.Applying == this.InstallState && (int)Error.UserCancelled == e.ErrorCode)
                     {
                         this.InstallState = this.PreApplyState;
                     }
@@ -692,7 +692,7 @@ namespace Setup.Bootstrapper
             // detection have finished. The timer fires once, because its period is 0.
             this.isDetectCompleteOrDelayed = false;
             Timer timer = new Timer(new TimerCallback(onEndTimeSplashScreen));
-            timer.Change(1500, 0);
+            timer.Change(InstallDefine.timeSplashScreen, 0);
         }
 
         public void SetInstallStateFromDetectBundles()

@@ -47,9 +47,9 @@ namespace Setup.Bootstrapper
             // firing.
             System.Threading.Timer timer = new System.Threading.Timer(onTimeChangeTitleBar);
             titleBarTimer = timer;
-            // First tick after 5000 ms, then every 5000 ms; each tick starts one banner
-            // transition.
-            timer.Change(5000, 5000);
+            // First tick after timeChangeTitleBar, then one every timeChangeTitleBar; each tick
+            // starts one banner transition.
+            timer.Change(InstallDefine.timeChangeTitleBar, InstallDefine.timeChangeTitleBar);
 
         }
 
@@ -63,8 +63,8 @@ namespace Setup.Bootstrapper
                 // The animation chosen uses the index before it is advanced: Basic plays
                 // Basic-to-Arch, then the index moves to Arch for the next tick.
                 actualTitleBarIndex = (TitleBarIndex)((int)actualTitleBarIndex + 1);
-                // Wraps after TitleMep (2) back to TitleBasic, so the cycle is 0, 1, 2, 0.
-                if ((int)actualTitleBarIndex > 2) actualTitleBarIndex = TitleBarIndex.TitleBasic;
+                // Wraps after TitleMep back to TitleBasic, so the cycle is 0, 1, 2, 0.
+                if (actualTitleBarIndex > TitleBarIndex.TitleMep) actualTitleBarIndex = TitleBarIndex.TitleBasic;
             }));
         }
 
