@@ -1064,7 +1064,7 @@ namespace Setup.Bootstrapper
             DateTime now = DateTime.Now;
             // The doubled braces produce literal braces around the timestamp, for example
             // {20240101-120000}_backup, so each Apply gets a name that is unique to the second.
-            string aString = string.Format("{{{0}}}_backup", now.ToString("yyyyMMdd-HHmmss").ToString());
+            string aString = string.Format("{{{0}}}_backup", now.ToString("yyyyMMdd-HHmmss"));
             QuabevanPlusBA.Model.CkBackupSubFolderName = aString;
             // The backup path is the data folder and the subfolder name joined by a space, and it
             // is set only when a data folder is known.

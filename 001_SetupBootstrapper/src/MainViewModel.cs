@@ -11,15 +11,15 @@ namespace Setup.Bootstrapper
 {
     public class MainViewModel : ViewModelBase
     {
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public BootstrapperApplication Bootstrapper { get; private set; }
         [DefaultValue(0)]
         public IntPtr ViewWindowHandle { get; set; }
 
         private LaunchAction userAction = LaunchAction.Unknown;
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public InstallationViewModel InstallationViewModel { get; private set; }
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public ProgressViewModel ProgressViewModel { get; private set; }
 
         /// <summary>

@@ -45,11 +45,10 @@ namespace Setup.Bootstrapper
         {
             // The reference is kept in titleBarTimer so the timer stays reachable and keeps
             // firing.
-            System.Threading.Timer timer = new System.Threading.Timer(onTimeChangeTitleBar);
-            titleBarTimer = timer;
+            titleBarTimer = new System.Threading.Timer(onTimeChangeTitleBar);
             // First tick after timeChangeTitleBar, then one every timeChangeTitleBar; each tick
             // starts one banner transition.
-            timer.Change(InstallDefine.timeChangeTitleBar, InstallDefine.timeChangeTitleBar);
+            titleBarTimer.Change(InstallDefine.timeChangeTitleBar, InstallDefine.timeChangeTitleBar);
 
         }
 
@@ -62,7 +61,7 @@ namespace Setup.Bootstrapper
                 SetNewAnimateTitleBar();
                 // The animation chosen uses the index before it is advanced: Basic plays
                 // Basic-to-Arch, then the index moves to Arch for the next tick.
-                actualTitleBarIndex = (TitleBarIndex)((int)actualTitleBarIndex + 1);
+                actualTitleBarIndex = actualTitleBarIndex + 1;
                 // Wraps after TitleMep back to TitleBasic, so the cycle is 0, 1, 2, 0.
                 if (actualTitleBarIndex > TitleBarIndex.TitleMep) actualTitleBarIndex = TitleBarIndex.TitleBasic;
             }));

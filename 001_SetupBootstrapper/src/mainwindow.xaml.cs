@@ -87,7 +87,7 @@ namespace Setup.Bootstrapper
             if (screen != null)
                 screen.UtilizeState(state);
             else
-                throw new ArgumentException("NextPage is not ISwitchable! " + nextPage.Name.ToString());
+                throw new ArgumentException("NextPage is not ISwitchable! " + nextPage.Name);
         }
 
     }
