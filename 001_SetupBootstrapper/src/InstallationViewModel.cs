@@ -309,12 +309,12 @@ namespace Setup.Bootstrapper
 
             // Only one softlock package is forced present, picked by the last checked language in
             // the order Cz, Sk, Pl, falling back to En. Patch bundles request none.
-            string tmpStrPck = "AbSoftlockEn_package";
-            if (IsCheckedState_LangCz) tmpStrPck = "AbSoftlockCz_package";
-            if (IsCheckedState_LangSk) tmpStrPck = "AbSoftlockCz_package";
-            if (IsCheckedState_LangPl) tmpStrPck = "AbSoftlockPl_package";
+            string softlockPackageId = "AbSoftlockEn_package";
+            if (IsCheckedState_LangCz) softlockPackageId = "AbSoftlockCz_package";
+            if (IsCheckedState_LangSk) softlockPackageId = "AbSoftlockCz_package";
+            if (IsCheckedState_LangPl) softlockPackageId = "AbSoftlockPl_package";
 
-            if (e.PackageId.Contains(tmpStrPck))
+            if (e.PackageId.Contains(softlockPackageId))
             {
                 if (QuabevanPlusBA.Model.PlannedAction != LaunchAction.Uninstall)
                 {
@@ -1064,11 +1064,11 @@ namespace Setup.Bootstrapper
             DateTime now = DateTime.Now;
             // The doubled braces produce literal braces around the timestamp, for example
             // {20240101-120000}_backup, so each Apply gets a name that is unique to the second.
-            string aString = string.Format("{{{0}}}_backup", now.ToString("yyyyMMdd-HHmmss"));
-            QuabevanPlusBA.Model.CkBackupSubFolderName = aString;
+            string backupSubFolderName = string.Format("{{{0}}}_backup", now.ToString("yyyyMMdd-HHmmss"));
+            QuabevanPlusBA.Model.CkBackupSubFolderName = backupSubFolderName;
             // The backup path is the data folder and the subfolder name joined by a space, and it
             // is set only when a data folder is known.
-            if (!string.IsNullOrEmpty(QuabevanPlusBA.Model.CkProgramDataFolder)) QuabevanPlusBA.Model.CkProgramDataFolderBackup = string.Format("{0} {1}", QuabevanPlusBA.Model.CkProgramDataFolder, aString);
+            if (!string.IsNullOrEmpty(QuabevanPlusBA.Model.CkProgramDataFolder)) QuabevanPlusBA.Model.CkProgramDataFolderBackup = string.Format("{0} {1}", QuabevanPlusBA.Model.CkProgramDataFolder, backupSubFolderName);
         }
 
         public void SetVariableCkSoftlockModules()

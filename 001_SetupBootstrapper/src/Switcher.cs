@@ -292,16 +292,16 @@ namespace Setup.Bootstrapper
         }
         public static PageName GetBackPageName(PageName actualPageName)
         {
-            PageName nextPageName = PageName.NoPage;
+            PageName backPageName = PageName.NoPage;
             if (ActualSequenceOfPages != null)
             {
                 int indexActual = ActualSequenceOfPages.IndexOf(actualPageName);
                 // Both the first page (index 0) and a page not in the sequence (index -1) give
                 // NoPage, which disables Back.
                 if (indexActual > 0)
-                    nextPageName = ActualSequenceOfPages[indexActual - 1];
+                    backPageName = ActualSequenceOfPages[indexActual - 1];
             }
-            return nextPageName;
+            return backPageName;
         }
         public static PageName GetNextPageName(PageName actualPageName)
         {
@@ -438,9 +438,9 @@ namespace Setup.Bootstrapper
             // The file name comes from the resources currently merged into the window, so it
             // follows the last ChangeLanguage call. FindResource throws when the key is missing,
             // and pageSwitcher must be set.
-            string fileNameLicenceEn = pageSwitcher.FindResource("FileName_LicenceAgreementHtm") as string;
+            string fileNameLicence = pageSwitcher.FindResource("FileName_LicenceAgreementHtm") as string;
 
-            return Path.Combine(dirSettings, fileNameLicenceEn);
+            return Path.Combine(dirSettings, fileNameLicence);
         }
         public static String CombinePathAssembly(String fileName)
         {

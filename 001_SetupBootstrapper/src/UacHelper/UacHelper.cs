@@ -63,10 +63,10 @@ namespace UacHelper
             {
                 // A missing value defaults to 0, which reads as UAC disabled; a missing key makes
                 // GetValue return null, also read as disabled.
-                object obj2 = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "EnableLUA", 0);
+                object enableLua = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "EnableLUA", 0);
                 // The cast assumes a DWORD value; any other registry type throws and ends up
                 // reporting false.
-                return ((obj2 != null) && ((int)obj2 != 0));
+                return ((enableLua != null) && ((int)enableLua != 0));
             }
             catch (Exception e)
             {
