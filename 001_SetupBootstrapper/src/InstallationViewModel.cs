@@ -106,8 +106,8 @@ namespace Setup.Bootstrapper
         private void OnDetectedRelatedBundle(object sender, DetectRelatedBundleEventArgs e)
         {
             QuabevanPlusBA.Log(LogLevel.Verbose, "AB : OnDetectedRelatedBundle() -- Operation = " + e.Operation.ToString()
-                                                     + " -- ProductCode = " + e.ProductCode.ToString() + " -- RelationType = " + e.RelationType.ToString()
-                                                     + " -- Version = " + e.Version.ToString() + " -- BundleTag = " + e.BundleTag.ToString());
+                                                     + " -- ProductCode = " + e.ProductCode + " -- RelationType = " + e.RelationType.ToString()
+                                                     + " -- Version = " + e.Version.ToString() + " -- BundleTag = " + e.BundleTag);
             if (RelatedBundleManager != null)
             {
                 // The bundle tag decides which lists a related bundle goes into. A tag that
@@ -139,7 +139,7 @@ namespace Setup.Bootstrapper
 
         private void OnDetectPackageComplete(object sender, DetectPackageCompleteEventArgs e)
         {
-            QuabevanPlusBA.Log(LogLevel.Verbose, "AB : OnDetectPackageComplete - PackageId = " + e.PackageId.ToString() + " - State = " + e.State.ToString());
+            QuabevanPlusBA.Log(LogLevel.Verbose, "AB : OnDetectPackageComplete - PackageId = " + e.PackageId + " - State = " + e.State.ToString());
             BundlePackage package = this.BundlePackageList.FindBundlePackage(e.PackageId);
 
             // A package can already exist if a feature event arrived first, in which case it was

@@ -692,7 +692,7 @@ namespace Setup.Bootstrapper {
                 {
                     // The first argument is the current package's percentage and the second is the
                     // combined overall value just computed. The embedding process receives both.
-                    QuabevanPlusBA.Model.Engine.SendEmbeddedProgress((int)e.ProgressPercentage, this.Progress);
+                    QuabevanPlusBA.Model.Engine.SendEmbeddedProgress(e.ProgressPercentage, this.Progress);
                 }
 
                 if (this.rootViewModel.Waiting)
