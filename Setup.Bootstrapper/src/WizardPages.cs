@@ -4,7 +4,6 @@ using System.Windows.Navigation;
 using System.Diagnostics;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.Windows.Controls.Primitives;
-using static Setup.Bootstrapper.QuabevanPlusBA;
 using static Setup.Bootstrapper.Model;
 
 

@@ -5,7 +5,6 @@ namespace Setup.Bootstrapper
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Interop;
-    using static QuabevanPlusBA;
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml
